@@ -1,0 +1,16 @@
+global using System;
+global using System.Collections.Generic;
+global using System.Configuration;
+global using System.Data;
+global using System.Linq;
+global using System.Runtime.InteropServices;
+global using System.Threading.Tasks;
+global using System.Windows;
+global using System.Windows.Controls;
+global using System.Windows.Data;
+global using System.Windows.Documents;
+global using System.Windows.Input;
+global using System.Windows.Media;
+global using System.Windows.Media.Imaging;
+global using System.Windows.Navigation;
+global using System.Windows.Shapes;
