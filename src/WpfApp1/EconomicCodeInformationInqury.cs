@@ -23,7 +23,8 @@ namespace WpfApp1
         public static int InquryEconomicCodeInformation(string ecoNumber, out string ecTitle)
         {
             // The number goes into the query string as typed; the input box only admits digits.
-            string url = $"https://taxinfo.example/Tax/v1/api/v1/TaxMemory/GetEconomicCodeInformation?econumber={ecoNumber}";
+            // TAXINFO_URL, where set, stands in place of the server's address.
+            string url = $"{Environment.GetEnvironmentVariable("TAXINFO_URL") ?? "https://taxinfo.example"}/Tax/v1/api/v1/TaxMemory/GetEconomicCodeInformation?econumber={ecoNumber}";
             ecTitle = "";
 
             try
