@@ -102,6 +102,8 @@ public partial class MainWindow : Window
                 }
                 break;
             case -2:
+                PersianTitleBox.Text = "";
+                EnglishTitleBox.Text = "";
                 {
                     string[] btnNames = { "متوجه شدم" };
                     CustomMessageBox.Show("خطا در ارتباط با سرویس دهنده. لطفا ارتباط سیستم با اینترنت را بررسی کنید و سپس مجدد اقدام کنید", btnNames, "Error", 0);
@@ -272,8 +274,8 @@ public partial class MainWindow : Window
     }
 
     /// <summary>
-    /// Returns false only when the process cannot start; OpenSSL's exit code and error text are not
-    /// checked.
+    /// Returns false when the process cannot start or OpenSSL exits with a non-zero code; its error
+    /// text is not checked.
     /// </summary>
     private bool RunCommand(string exePath, string arguments)
     {
@@ -302,7 +304,7 @@ public partial class MainWindow : Window
                 
                 process.WaitForExit();
 
-                return true;
+                return process.ExitCode == 0;
             }
         }
         catch (Exception ex)
