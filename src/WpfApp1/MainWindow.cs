@@ -195,7 +195,7 @@ public partial class MainWindow : Window
         // OpenSSL config with prompt = no so req reads the subject from the dn section instead of
         // asking; "1.OU" is the config-file form of a numbered OU entry, needed because the
         // Persian title is passed as OU.
-        string Temp = $"[req]\n" +
+        string opensslConfig = $"[req]\n" +
                   $"prompt = no\n" +
                   $"distinguished_name = dn\n\n" +
                   $"[dn]\n" +
@@ -210,7 +210,7 @@ public partial class MainWindow : Window
         try
         {
             // Written beside openssl.exe because GenerateKeys reads it from that fixed bin path.
-            File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bin", "fa.cnf"), Temp);
+            File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bin", "fa.cnf"), opensslConfig);
             if (GenerateKeys(DestPath))
             {
                 {
@@ -238,21 +238,21 @@ public partial class MainWindow : Window
     private bool GenerateKeys(string _destPath)
     {
         string opensslPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bin", "openssl.exe");
-        string assemblyPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bin");
+        string binPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bin");
         // Forward slashes go into the OpenSSL arguments in place of backslashes.
-        assemblyPath = assemblyPath.Replace("\\", "/");
+        binPath = binPath.Replace("\\", "/");
 
         // Creates a new unencrypted 2048-bit RSA key and CSR in one call; -utf8 keeps the Persian
         // fields intact.
-        string responsefa = $"req -new -utf8 -nameopt multiline,utf8 -config \"{assemblyPath}/fa.cnf\" -newkey rsa:2048 -nodes -keyout \"{assemblyPath}/privatekey.pem\" -out \"{assemblyPath}/CsrFile.csr\"";
-        if (!RunCommand(opensslPath, responsefa))
+        string opensslArguments = $"req -new -utf8 -nameopt multiline,utf8 -config \"{binPath}/fa.cnf\" -newkey rsa:2048 -nodes -keyout \"{binPath}/privatekey.pem\" -out \"{binPath}/CsrFile.csr\"";
+        if (!RunCommand(opensslPath, opensslArguments))
         {
             return false;
         }
 
         // Derives the public key from the private key just written, so this must run second.
-        responsefa = $"rsa -in \"{assemblyPath}/privatekey.pem\" -pubout -out \"{assemblyPath}/pubkey.pem\"";
-        if (!RunCommand(opensslPath, responsefa))
+        opensslArguments = $"rsa -in \"{binPath}/privatekey.pem\" -pubout -out \"{binPath}/pubkey.pem\"";
+        if (!RunCommand(opensslPath, opensslArguments))
         {
             return false;
         }
