@@ -90,8 +90,7 @@ public partial class MainWindow : Window
         {
             case 0:
                 PersianTitleBox.Text = title;
-                string finglishres = PersianToEnglish.ConvertToFinglish(title);
-                EnglishTitleBox.Text = finglishres;
+                EnglishTitleBox.Text = PersianToEnglish.ConvertToFinglish(title);
                 break;
             case -1:
                 PersianTitleBox.Text = "";
