@@ -234,7 +234,7 @@ public partial class MainWindow : Window
         }
     }
 
-    private bool GenerateKeys(string _destPath)
+    private bool GenerateKeys(string destPath)
     {
         string opensslPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bin", "openssl.exe");
         string binPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bin");
@@ -257,11 +257,10 @@ public partial class MainWindow : Window
         }
 
         string sourceDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bin");
-        string destDir = _destPath;
 
         // Files are moved only after both OpenSSL steps, leaving bin without key material
         // afterwards.
-        if (!MoveAndDeleteFiles(sourceDir, destDir, new[] { "privatekey.pem", "CsrFile.csr", "pubkey.pem" }))
+        if (!MoveAndDeleteFiles(sourceDir, destPath, new[] { "privatekey.pem", "CsrFile.csr", "pubkey.pem" }))
         {
             return false;
         }
